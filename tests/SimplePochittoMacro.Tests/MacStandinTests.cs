@@ -73,7 +73,7 @@ public class MacStandinTests
         Assert.Single(owner.OwnedWindows);
 
         Standin.TurnOn("accessibility");
-        await Task.Delay(1500);
+        await Standin.WaitFor(() => state.Text == "いまの状態：設定済み");     // 1秒ごとの確かめで変わる
         Assert.Equal("いまの状態：設定済み", state.Text);
 
         w.Close();

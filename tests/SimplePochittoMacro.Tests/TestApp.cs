@@ -36,7 +36,7 @@ static class Standin
 
     public static string[] Lines(string log) => File.Exists(Path.Combine(Dir, log)) ? File.ReadAllLines(Path.Combine(Dir, log)) : Array.Empty<string>();
 
-    // 別のプロセス（open）が書き終えるのを待つ
+    // 別のプロセス（open）や窓のタイマーが済むのを待つ（5秒まで）
     public static async Task WaitFor(Func<bool> done)
     {
         for (int i = 0; i < 100 && !done(); i++) await Task.Delay(50);
