@@ -24,31 +24,19 @@ enum { TypeBoolean = 21, TypeDictionary = 18, TypeString = 7 };
 
 typedef struct { unsigned long type; long refs; } Object;     /* refs < 0 は解放しない定数 */
 typedef struct { Object head; char *text; } String;
-typedef struct { Object head; long count; const void **keys, **values; bool retains; } Dictionary;
+typedef struct { Object head; long count; const void **keys, **values; } Dictionary;     /* 中身は持ち主が保つ */
 typedef struct { long version; const void *callbacks[5]; } DictionaryCallBacks;
 
 static Object trueValue = { TypeBoolean, -1 };
 const void *kCFBooleanTrue = &trueValue;
 const DictionaryCallBacks kCFTypeDictionaryKeyCallBacks = { 0 }, kCFTypeDictionaryValueCallBacks = { 0 };
 
-static const void *Retain(const void *cf)
-{
-    if (cf && ((Object *)cf)->refs > 0) ((Object *)cf)->refs++;
-    return cf;
-}
-
 void CFRelease(const void *cf)
 {
     Object *o = (Object *)cf;
     if (!o || o->refs < 0 || --o->refs > 0) return;
     if (o->type == TypeString) free(((String *)o)->text);
-    if (o->type == TypeDictionary)
-    {
-        Dictionary *d = (Dictionary *)o;
-        for (long i = 0; d->retains && i < d->count; i++) { CFRelease(d->keys[i]); CFRelease(d->values[i]); }
-        free(d->keys);
-        free(d->values);
-    }
+    if (o->type == TypeDictionary) { free(((Dictionary *)o)->keys); free(((Dictionary *)o)->values); }
     free(o);
 }
 
@@ -80,12 +68,8 @@ const void *CFDictionaryCreate(const void *allocator, const void **keys, const v
     d->count = count;
     d->keys = malloc(sizeof(void *) * (count ? count : 1));
     d->values = malloc(sizeof(void *) * (count ? count : 1));
-    d->retains = keyCallBacks != NULL;
-    for (long i = 0; i < count; i++)
-    {
-        d->keys[i] = d->retains ? Retain(keys[i]) : keys[i];
-        d->values[i] = d->retains ? Retain(values[i]) : values[i];
-    }
+    memcpy(d->keys, keys, sizeof(void *) * count);
+    memcpy(d->values, values, sizeof(void *) * count);
     return d;
 }
 
