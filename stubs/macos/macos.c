@@ -116,7 +116,7 @@ enum
 {
     KindPressed = 5, KindReleased = 6, OptionExclusive = 1,
     ParamDirectObject = 0x2D2D2D2D, TypeHotKeyId = 0x686B6964,                  /* '----' 'hkid' */
-    EventNotHandled = -9874, ParameterNotFound = -9870, HotKeyExists = -9878, HotKeyInvalid = -9879, ParamErr = -50
+    EventNotHandled = -9874, ParameterNotFound = -9870, HotKeyExists = -9878, ParamErr = -50
 };
 
 typedef struct { uint32_t signature, id; } EventHotKeyID;
@@ -158,9 +158,7 @@ int32_t RegisterEventHotKey(uint32_t key, uint32_t modifiers, EventHotKeyID id, 
 
 int32_t UnregisterEventHotKey(void *hotKeyRef)
 {
-    HotKey *h = hotKeyRef;
-    if (h < hotKeys || h >= hotKeys + 64 || !h->used) return HotKeyInvalid;
-    h->used = false;
+    ((HotKey *)hotKeyRef)->used = false;
     return 0;
 }
 
@@ -170,10 +168,7 @@ int32_t GetEventParameter(void *event, uint32_t name, uint32_t desiredType, uint
     unsigned long *actualSize, void *data)
 {
     if (name != ParamDirectObject || desiredType != TypeHotKeyId) return ParameterNotFound;
-    if (bufferSize < sizeof(EventHotKeyID)) return ParamErr;
     memcpy(data, &((Event *)event)->id, sizeof(EventHotKeyID));
-    if (actualType) *actualType = TypeHotKeyId;
-    if (actualSize) *actualSize = sizeof(EventHotKeyID);
     return 0;
 }
 
