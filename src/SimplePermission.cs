@@ -65,7 +65,7 @@ internal static class SimplePermission
         if (!Permissions.IsRunningFromAppBundle)
             body += "\n\n" + "※ いまはアプリではなく、ターミナルから動かしています。その場合、許可は「ターミナル」などに付きます。";
 
-        var line = new TextBlock { FontSize = 13, FontWeight = FontWeight.SemiBold, TextWrapping = Avalonia.Media.TextWrapping.Wrap };
+        var line = new TextBlock { FontSize = 13, FontWeight = FontWeight.SemiBold, TextWrapping = TextWrapping.Wrap };
         SetState(line, granted);
         state = line;
 

@@ -60,7 +60,7 @@ internal static class SimpleUi
             Width = w, MinWidth = w, Height = ControlHeight, MinHeight = ControlHeight,
             FontSize = 13, Background = CardBrush, Foreground = TextBrush, BorderBrush = BorderBrush,
             BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(4),
-            Padding = new Thickness(6, 0, 6, 0), TextAlignment = Avalonia.Media.TextAlignment.Right,
+            Padding = new Thickness(6, 0, 6, 0), TextAlignment = TextAlignment.Right,
             VerticalContentAlignment = VerticalAlignment.Center
         };
         Place(parent, n, x, y);
@@ -136,8 +136,8 @@ internal static class SimpleUi
     public static Window MakeDialog(string title, double width, string text, Control? extra = null, Button[]? buttons = null)
     {
         var panel = new StackPanel { Margin = new Thickness(20, 18, 20, 18), Spacing = 14 };
-        panel.Children.Add(new TextBlock { Text = title, FontSize = 15, FontWeight = FontWeight.Bold, Foreground = TextBrush, TextWrapping = Avalonia.Media.TextWrapping.Wrap });
-        panel.Children.Add(new TextBlock { Text = text, FontSize = 13, Foreground = TextBrush, LineHeight = 20, TextWrapping = Avalonia.Media.TextWrapping.Wrap });
+        panel.Children.Add(new TextBlock { Text = title, FontSize = 15, FontWeight = FontWeight.Bold, Foreground = TextBrush, TextWrapping = TextWrapping.Wrap });
+        panel.Children.Add(new TextBlock { Text = text, FontSize = 13, Foreground = TextBrush, LineHeight = 20, TextWrapping = TextWrapping.Wrap });
         if (extra != null) panel.Children.Add(extra);
 
         var row = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8, HorizontalAlignment = HorizontalAlignment.Right };
