@@ -32,16 +32,16 @@ internal static class SimplePermission
             return;
         }
 
-        var w2 = Build(out var state, Granted());
+        var win = Build(out var state, Granted());
         var timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
         timer.Tick += delegate { SetState(state, Granted()); };
         timer.Start();
 
         // 開いている窓として覚え、閉じたら忘れる
-        open = w2;
-        w2.Closed += delegate { timer.Stop(); open = null; };
+        open = win;
+        win.Closed += delegate { timer.Stop(); open = null; };
 
-        SimpleUi.ShowDialog(w2, owner);
+        SimpleUi.ShowDialog(win, owner);
     }
 
     // 写真（スナップショット）用の窓を作る。
