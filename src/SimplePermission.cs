@@ -58,12 +58,12 @@ internal static class SimplePermission
         string body =
               "ポチッとマクロ（簡易版）が、あなたの代わりにクリックするには、Mac の「アクセシビリティ」の許可が必要です。\n\n" +
               "1. 下の「設定を開く」を押します\n" +
-              "2. 一覧の「SimplePochittoMacro（ポチッとマクロ（簡易版））」のスイッチをオンにします\n" +
+              "2. 一覧の「" + ListName + "」のスイッチをオンにします\n" +
               "3. 一覧に無いとき（「項目がありません」と出るとき）は、左下の「＋」を押し、\n" +
-              "　 Finder の左側の「アプリケーション」から「SimplePochittoMacro」を選んで「開く」を押します" + "\n" +
+              "　 Finder の左側の「アプリケーション」から「SimplePochittoMacro」を選んで「開く」を押します\n" +
               "4. ポチッとマクロ（簡易版）をいちど終了して、開き直します";
         if (!Permissions.IsRunningFromAppBundle)
-            body += "\n\n" + "※ いまはアプリではなく、ターミナルから動かしています。その場合、許可は「ターミナル」などに付きます。";
+            body += "\n\n※ いまはアプリではなく、ターミナルから動かしています。その場合、許可は「ターミナル」などに付きます。";
 
         var line = new TextBlock { FontSize = 13, FontWeight = FontWeight.SemiBold, TextWrapping = TextWrapping.Wrap };
         SetState(line, granted);
